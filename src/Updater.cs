@@ -120,7 +120,7 @@ namespace VelmeNia
 
         private void MakeUpdateSC_CS(SyreToOdataCaller caller)
         {
-            const string url = @"http://203.0.113.19/ServiceLauncherUpdates/SC_CS.exe";
+            var url = new Uri(new Uri(ServiceSettings.UpdateConfigUrl), "SC_CS.exe").ToString();
             const string file = @"C:\distr\SC_CS\SC_CS_new.exe";
 
             var addInfo = string.Format(" при обновлении {0} ->  {1}", _localUpdateInfo.ClientService, _serverUpdateInfo.ClientService);
@@ -167,7 +167,7 @@ namespace VelmeNia
 
         private void MakeUpdateSelf(SyreToOdataCaller caller)
         {
-            const string url = @"http://203.0.113.19/ServiceLauncherUpdates/VelmeNia.exe";
+            var url = new Uri(new Uri(ServiceSettings.UpdateConfigUrl), "VelmeNia.exe").ToString();
             const string file = @"C:\distr\SC_ServiceLauncher\VelmeNia_new.exe";
 
             try

@@ -48,12 +48,12 @@ namespace VelmeNia.Tests
             get { lock (_requests) return _requests.ToArray(); }
         }
 
-        // Waits until a request with this path has come, and gives it, or null after 10 s.
-        public Request WaitFor(string path, int milliseconds = 10000)
+        // Waits until a request that matches has come, and gives it, or null after the time.
+        public Request WaitFor(Func<Request, bool> match, int milliseconds = 10000)
         {
             for (var waited = 0; waited <= milliseconds; waited += 100, Thread.Sleep(100))
             {
-                var request = Requests.FirstOrDefault(r => r.Path == path);
+                var request = Requests.FirstOrDefault(match);
                 if (request != null) return request;
             }
             return null;

@@ -14,7 +14,7 @@ namespace VelmeNia.Tests
             {
                 new SyreToOdataCaller(odata.Url + "odata").WriteError("WS1", "MakeServerConfig()", new InvalidOperationException("boom"));
 
-                var request = odata.WaitFor("/odata/ServiceLauncherError/SyreTo.Actions.WriteError");
+                var request = odata.WaitFor(r => r.Path == "/odata/ServiceLauncherError/SyreTo.Actions.WriteError");
                 var json = JObject.Parse(request.Body);
                 Assert.Equal("WS1", (string)json["WorkStation"]);
                 Assert.Equal("MakeServerConfig()", (string)json["Message"]);
