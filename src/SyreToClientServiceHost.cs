@@ -52,6 +52,7 @@ namespace VelmeNia
 
         protected override void OnStart(string[] args)
         {
+            ServiceSettings.Init();
             if (args.Length == 0)
             {
                 RunUpdate();
