@@ -13,7 +13,7 @@ namespace VelmeNia
         /// <param name="args">Аргументы запуска</param>
         public static void StartService(string serviceName, int timeoutMilliseconds, string[] args)
         {
-            var service = new ServiceController(serviceName);
+            using (var service = new ServiceController(serviceName))
             try
             {
                 var timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
@@ -40,7 +40,7 @@ namespace VelmeNia
         /// <param name="timeoutMilliseconds">Таймаут выполнения</param>
         public static void StopService(string serviceName, int timeoutMilliseconds)
         {
-            var service = new ServiceController(serviceName);
+            using (var service = new ServiceController(serviceName))
             try
             {
                 var timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);

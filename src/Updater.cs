@@ -35,7 +35,7 @@ namespace VelmeNia
         public void MakeServerConfig()
         {
             var configAsString = _webClient.DownloadString(ServiceSettings.UpdateConfigUrl);
-            _serverUpdateInfo = Deserialize<UpdateInfo>(configAsString);
+            _serverUpdateInfo = Deserialize<UpdateInfo>(configAsString) ?? new UpdateInfo();
         }
 
         public void MakeLocalConfig()
@@ -155,9 +155,15 @@ namespace VelmeNia
 
                 ServiceUtil.StopService("SC_CS", 30000);
 
-                File.Copy(file, ClientServicePath, true);
-                File.Delete(file);
-                ServiceUtil.StartService("SC_CS", 30000, new[] { "no_startup_log" });
+                try
+                {
+                    File.Copy(file, ClientServicePath, true);
+                    File.Delete(file);
+                }
+                finally
+                {
+                    ServiceUtil.StartService("SC_CS", 30000, new[] { "no_startup_log" });
+                }
             }
             catch (Exception e)
             {
