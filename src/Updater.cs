@@ -74,20 +74,20 @@ namespace VelmeNia
                 return;
             }
 
-            var needUpdateClief = true;
+            var needUpdateClient = true;
             if (string.IsNullOrEmpty(_serverUpdateInfo.ClientServiceVersion))
             {
                 caller.WriteError(_comp, "serverUpdateInfo.ClientServiceVersion пусто", null);
-                needUpdateClief = false;
+                needUpdateClient = false;
             }
             if (string.IsNullOrEmpty(_localUpdateInfo.ClientServiceVersion))
             {
                 caller.WriteError(_comp, "localUpdateInfo.ClientServiceVersion пусто", null);
-                needUpdateClief = false;
+                needUpdateClient = false;
             }
-            if (needUpdateClief)
+            if (needUpdateClient)
             {
-                needUpdateClief = _serverUpdateInfo.ClientService > _localUpdateInfo.ClientService;
+                needUpdateClient = _serverUpdateInfo.ClientService > _localUpdateInfo.ClientService;
             }
 
             var needUpdateSelf = true;
@@ -107,7 +107,7 @@ namespace VelmeNia
                 needUpdateSelf = _serverUpdateInfo.ServiceLauncher > _localUpdateInfo.ServiceLauncher;
             }
 
-            if (needUpdateClief)
+            if (needUpdateClient)
             {
                 MakeUpdateSC_CS(caller);
             }
