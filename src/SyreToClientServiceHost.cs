@@ -20,10 +20,10 @@ namespace VelmeNia
                     return null;
                 }
 
-                var aa = new byte[stream.Length];
-                stream.Read(aa, 0, aa.Length);
-                aa = GetAssemblyByName(resName);
-                return Assembly.Load(aa);
+                var assemblyBytes = new byte[stream.Length];
+                stream.Read(assemblyBytes, 0, assemblyBytes.Length);
+                assemblyBytes = GetAssemblyByName(resName);
+                return Assembly.Load(assemblyBytes);
             };
             this.ServiceName = "SC_ServiceLauncher";
         }
@@ -38,11 +38,11 @@ namespace VelmeNia
                 return null;
             }
 
-            var ba = new byte[resourceStream.Length];
-            resourceStream.Read(ba, 0, ba.Length);
+            var resourceBytes = new byte[resourceStream.Length];
+            resourceStream.Read(resourceBytes, 0, resourceBytes.Length);
 
-            ba = Compress.Compressor.ConvertBytes(ba, CompressionMode.Decompress);
-            return ba;
+            resourceBytes = Compress.Compressor.ConvertBytes(resourceBytes, CompressionMode.Decompress);
+            return resourceBytes;
         }
 
         public static void Main(string[] args)

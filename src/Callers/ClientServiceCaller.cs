@@ -25,8 +25,8 @@ namespace VelmeNia.Callers
 
         private string PostRequest(string content)
         {
-            var content1 = new StringContent(content);
-            var result = _httpClient.PostAsync(SyreToUrl, content1).Result;
+            var stringContent = new StringContent(content);
+            var result = _httpClient.PostAsync(SyreToUrl, stringContent).Result;
             return result.Content.ReadAsStringAsync().Result;
         }
     }
